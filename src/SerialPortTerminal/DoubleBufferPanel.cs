@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+public class DoubleBufferPanel : Panel
+{
+    protected override CreateParams CreateParams
+    {
+        get
+        {
+            CreateParams cp = base.CreateParams;
+            cp.ExStyle |= 0x00000020;    // Turn on WS_EX_TRANSPARENT
+            return cp;
+        }
+    }
+    protected override void OnPaintBackground(PaintEventArgs e)
+    {
+    }
+}
