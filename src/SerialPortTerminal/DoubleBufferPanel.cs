@@ -1,17 +1,20 @@
 using System.Windows.Forms;
 
-public class DoubleBufferPanel : Panel
+namespace VTCM_Manager
 {
-    protected override CreateParams CreateParams
+    public class DoubleBufferPanel : Panel
     {
-        get
+        protected override CreateParams CreateParams
         {
-            CreateParams cp = base.CreateParams;
-            cp.ExStyle |= 0x00000020;    // Turn on WS_EX_TRANSPARENT
-            return cp;
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                cp.ExStyle |= 0x00000020;    // Turn on WS_EX_TRANSPARENT
+                return cp;
+            }
         }
-    }
-    protected override void OnPaintBackground(PaintEventArgs e)
-    {
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+        }
     }
 }
