@@ -1,0 +1,71 @@
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Windows.Forms;
+using VTCM_Manager;
+using Xunit;
+
+namespace CAN_Sniffer.Tests
+{
+    public class ConnectionTests
+    {
+        static bool IsOpen(MainForm form)
+        {
+            return Sniffer.Get<SerialPort>(form, "_serialPort").IsOpen;
+        }
+
+        static void Click(MainForm form, string sHandler, ToolStripItem item)
+        {
+            Sniffer.Call(form, sHandler, null, new ToolStripItemClickedEventArgs(item));
+        }
+
+        [Fact]
+        public void SavedPort_AutoConnects_Reconnects_AndMenuConnectSavesPort()
+        {
+            string sIni = Sniffer.LocalFile("CAN_Sniffer.txt");
+            File.Delete(sIni);
+            File.Delete(Sniffer.LocalFile("CAN_Sniffer_IDs.txt"));
+            IniFile ini = new IniFile(sIni);
+            ini.IniWriteValue("GENERAL", "PORT", Device.Port);
+            ini.IniWriteValue("GENERAL", "AUTO_CONNECT", "True");
+
+            using (Device device = new Device("C1=00880011223344556677;", "C2=1008FFEEDDCCBBAA9988;", "C1=0F040A0B0C0D;"))
+            {
+                MainForm form = Sniffer.Start();
+                try
+                {
+                    Assert.True(IsOpen(form));
+                    ListBox filters = Sniffer.Get<ListBox>(form, "listBoxMsgFltr");
+                    Assert.True(Sniffer.PumpUntil(() => filters.Items.Count >= 2 && device.Received.Contains("MODE=C1")));
+                    Sniffer.Pump(200);
+                    Assert.Equal(new[] { "C1:008", "C1:0F0" }, filters.Items.Cast<string>());
+
+                    // Disconnect; with AUTO_CONNECT saved, timerTicker_Tick opens the port again
+                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortDisconnect"));
+                    Assert.False(IsOpen(form));
+                    Assert.True(Sniffer.PumpUntil(() => IsOpen(form), 3000));
+
+                    // Auto Connect off is saved, and the port then stays closed
+                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortAutoConnect"));
+                    Assert.Equal("False", ini.IniReadValue("GENERAL", "AUTO_CONNECT"));
+                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortDisconnect"));
+                    Sniffer.Pump(1500);
+                    Assert.False(IsOpen(form));
+
+                    // Connection > Connect > the listed port: PORT= sent, the device's <PORT= saves it
+                    ini.IniWriteValue("GENERAL", "PORT", "");
+                    ToolStripMenuItem connect = Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortConnect");
+                    ToolStripItem item = connect.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Device.Port);
+                    Click(form, "menuSerialPortConnect_DropDownItemClicked", item);
+                    Assert.True(IsOpen(form));
+                    Assert.True(Sniffer.PumpUntil(() => ini.IniReadValue("GENERAL", "PORT") == Device.Port));
+                    Assert.Contains("PORT=" + Device.Port, device.Received);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace CAN_Sniffer.Tests
+{
+    /// <summary>
+    /// Runs stubs/vtcm_device.py, the VTCM device stand-in, on a port name of the tests' own.
+    /// </summary>
+    sealed class Device : IDisposable
+    {
+        public const string Port = "/dev/ttyUSB97";
+        readonly Process proc;
+        readonly List<string> lines = new List<string>();
+
+        public Device(params string[] frames)
+        {
+            string sFrames = Path.GetTempFileName();
+            File.WriteAllLines(sFrames, frames);
+            string sDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(sDir, "stubs")))
+            {
+                sDir = Path.GetDirectoryName(sDir.TrimEnd('/'));
+            }
+            ProcessStartInfo psi = new ProcessStartInfo("python3",
+                "\"" + Path.Combine(sDir, "stubs", "vtcm_device.py") + "\" \"" + sFrames + "\" --port " + Port + " --rate 50");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            proc = Process.Start(psi);
+            proc.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            proc.BeginOutputReadLine();
+            for (int i = 0; i < 100 && Received.Length == 0 && !File.Exists(Port); i++)
+            {
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The command lines the device has received, after its start line.
+        /// </summary>
+        public string[] Received
+        {
+            get { lock (lines) return lines.Skip(1).ToArray(); }
+        }
+
+        public void Dispose()
+        {
+            proc.Kill();
+            proc.WaitForExit();
+            File.Delete(Port);
+        }
+    }
+}
