@@ -14,21 +14,12 @@ namespace CAN_Sniffer.Tests
             return Sniffer.Get<SerialPort>(form, "_serialPort").IsOpen;
         }
 
-        static void Click(MainForm form, string sHandler, ToolStripItem item)
-        {
-            Sniffer.Call(form, sHandler, null, new ToolStripItemClickedEventArgs(item));
-        }
-
         [Fact]
         public void SavedPort_AutoConnects_Reconnects_AndMenuConnectSavesPort()
         {
-            string sIni = Sniffer.LocalFile("CAN_Sniffer.txt");
-            File.Delete(sIni);
-            File.Delete(Sniffer.LocalFile("CAN_Sniffer_IDs.txt"));
-            IniFile ini = new IniFile(sIni);
-            ini.IniWriteValue("GENERAL", "PORT", Device.Port);
-            ini.IniWriteValue("GENERAL", "AUTO_CONNECT", "True");
-
+            Sniffer.Fresh();
+            Device.AutoConnect();
+            IniFile ini = new IniFile(Sniffer.LocalFile("CAN_Sniffer.txt"));
             using (Device device = new Device("C1=00880011223344556677;", "C2=1008FFEEDDCCBBAA9988;", "C1=0F040A0B0C0D;"))
             {
                 MainForm form = Sniffer.Start();
@@ -41,14 +32,14 @@ namespace CAN_Sniffer.Tests
                     Assert.Equal(new[] { "C1:008", "C1:0F0" }, filters.Items.Cast<string>());
 
                     // Disconnect; with AUTO_CONNECT saved, timerTicker_Tick opens the port again
-                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortDisconnect"));
+                    Sniffer.Click(form, "menuSerialPortRoot_DropDownItemClicked", "menuSerialPortDisconnect");
                     Assert.False(IsOpen(form));
                     Assert.True(Sniffer.PumpUntil(() => IsOpen(form), 3000));
 
                     // Auto Connect off is saved, and the port then stays closed
-                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortAutoConnect"));
+                    Sniffer.Click(form, "menuSerialPortRoot_DropDownItemClicked", "menuSerialPortAutoConnect");
                     Assert.Equal("False", ini.IniReadValue("GENERAL", "AUTO_CONNECT"));
-                    Click(form, "menuSerialPortRoot_DropDownItemClicked", Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortDisconnect"));
+                    Sniffer.Click(form, "menuSerialPortRoot_DropDownItemClicked", "menuSerialPortDisconnect");
                     Sniffer.Pump(1500);
                     Assert.False(IsOpen(form));
 
@@ -56,7 +47,7 @@ namespace CAN_Sniffer.Tests
                     ini.IniWriteValue("GENERAL", "PORT", "");
                     ToolStripMenuItem connect = Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortConnect");
                     ToolStripItem item = connect.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == Device.Port);
-                    Click(form, "menuSerialPortConnect_DropDownItemClicked", item);
+                    Sniffer.Call(form, "menuSerialPortConnect_DropDownItemClicked", null, new ToolStripItemClickedEventArgs(item));
                     Assert.True(IsOpen(form));
                     Assert.True(Sniffer.PumpUntil(() => ini.IniReadValue("GENERAL", "PORT") == Device.Port));
                     Assert.Contains("PORT=" + Device.Port, device.Received);

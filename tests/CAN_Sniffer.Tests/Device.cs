@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using VTCM_Manager;
 
 namespace CAN_Sniffer.Tests
 {
@@ -36,6 +37,16 @@ namespace CAN_Sniffer.Tests
             {
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>
+        /// Saves this port with AUTO_CONNECT=True: the form then opens it at start.
+        /// </summary>
+        public static void AutoConnect()
+        {
+            IniFile ini = new IniFile(Sniffer.LocalFile("CAN_Sniffer.txt"));
+            ini.IniWriteValue("GENERAL", "PORT", Port);
+            ini.IniWriteValue("GENERAL", "AUTO_CONNECT", "True");
         }
 
         /// <summary>

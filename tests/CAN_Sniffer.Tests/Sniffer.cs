@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
@@ -23,9 +24,26 @@ namespace CAN_Sniffer.Tests
         /// </summary>
         public static string LocalFile(string sFileName)
         {
+            return Bare().LocalFilePath(sFileName);
+        }
+
+        /// <summary>
+        /// A MainForm that is not built, for its methods that use no field.
+        /// </summary>
+        public static MainForm Bare()
+        {
             MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
             GC.SuppressFinalize(form);
-            return form.LocalFilePath(sFileName);
+            return form;
+        }
+
+        /// <summary>
+        /// No settings file, and only these known ids.
+        /// </summary>
+        public static void Fresh(params string[] ids)
+        {
+            File.Delete(LocalFile("CAN_Sniffer.txt"));
+            File.WriteAllLines(LocalFile("CAN_Sniffer_IDs.txt"), ids);
         }
 
         public static MainForm Start()
@@ -53,6 +71,33 @@ namespace CAN_Sniffer.Tests
                 Application.DoEvents();
             }
             return done();
+        }
+
+        /// <summary>
+        /// A menu's DropDownItemClicked handler with the real item, as a click on it raises it.
+        /// </summary>
+        public static void Click(MainForm form, string sHandler, string sItem)
+        {
+            Call(form, sHandler, null, new ToolStripItemClickedEventArgs(Get<ToolStripItem>(form, sItem)));
+        }
+
+        public static void SetFilters(MainForm form, params string[] ids)
+        {
+            ListBox filters = Get<ListBox>(form, "listBoxMsgFltr");
+            foreach (string id in ids)
+            {
+                filters.SetSelected(filters.Items.IndexOf(id), true);
+            }
+            Get<Button>(form, "cmd_SetCanFilters").PerformClick();
+        }
+
+        /// <summary>
+        /// The data bytes graph panel n (1 to 9) draws.
+        /// </summary>
+        public static string Graph(MainForm form, int n)
+        {
+            object cd = Get<object>(form, "cd" + n);
+            return (string)cd.GetType().GetField("data").GetValue(cd);
         }
 
         public static T Get<T>(object o, string name)

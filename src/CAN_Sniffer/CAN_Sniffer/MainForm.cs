@@ -743,6 +743,8 @@ namespace VTCM_Manager
 
         private void menuLogsReadIn_Again_Click(object sender, EventArgs e)
         {
+            StreamInFileName = StreamInFileNameLast;
+            LogReadClick();
         }
 
         private void tbRAMP_0_Scroll(object sender, EventArgs e)
@@ -1157,9 +1159,9 @@ namespace VTCM_Manager
                 tsLabel2.Text = srr;
                 RowAppendsPerSec = RowsPerSecCounter = 0;
             }
-            if (RowCount >= RowAppendLimit)
+            if (RowAppendCounter >= RowAppendLimit)
             {
-                RowCount = 0;
+                RowAppendCounter = 0;
                 RowAppendsPerSec++;
                 tbData_AppendText(sTbDataAppend);
                 sTbDataAppend = "";
@@ -1202,7 +1204,7 @@ namespace VTCM_Manager
                 int nCanFltrIndex = sCanMsgFilter.IndexOf(sPreAmble, 0);
                 if (nCanFltrIndex > -1)
                 {
-                    nCanFltrIndex = nCanFltrIndex / 9;
+                    nCanFltrIndex = nCanFltrIndex / 10;
                     SetCanGraphData(sPreAmble, sVal, nCanFltrIndex);
                 }
             }
@@ -1234,7 +1236,7 @@ namespace VTCM_Manager
             _cd.MsgID = sMsgID;
             if (sVal.Length < 5)
                 return;
-            if (strIsNumber(sVal.Substring(4, 1)))
+            if (strIsNumber(sVal.Substring(3, 1)))
             {
                 _cd.DL = Convert.ToInt32(sVal.Substring(3, 1));
             }
@@ -2214,6 +2216,7 @@ namespace VTCM_Manager
             this.menuLogsReadIn_Again.Name = "menuLogsReadIn_Again";
             this.menuLogsReadIn_Again.Size = new System.Drawing.Size(220, 30);
             this.menuLogsReadIn_Again.Text = "Read Again....";
+            this.menuLogsReadIn_Again.Click += new System.EventHandler(this.menuLogsReadIn_Again_Click);
             // 
             // menuSendTextBox1
             // 
