@@ -44,7 +44,7 @@ def main():
         except BlockingIOError:
             pass  # nobody reads the port: the line is lost, as on the wire
 
-    mode = "C0"
+    channel = []  # the frames of the mode, none in C0
     pending = b""
     sent = 0
     due = time.monotonic()
@@ -54,7 +54,7 @@ def main():
             if ready:
                 try:
                     pending += os.read(master, 4096)
-                except (BlockingIOError, OSError):
+                except OSError:
                     pass
                 while b"\n" in pending:
                     line, pending = pending.split(b"\n", 1)
@@ -69,8 +69,8 @@ def main():
                     else:
                         if cmd.startswith("MODE="):
                             mode = cmd[5:]
+                            channel = [fr for fr in frames if fr.startswith(mode + "=")] if mode in ("C1", "C2") else []
                         send(cmd + ";")
-            channel = [fr for fr in frames if fr.startswith(mode + "=")] if mode in ("C1", "C2") else []
             now = time.monotonic()
             if not channel:
                 due = now

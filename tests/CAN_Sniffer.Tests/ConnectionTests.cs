@@ -1,4 +1,3 @@
-using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;

@@ -15,11 +15,11 @@ namespace CAN_Sniffer.Tests
     {
         public const string Port = "/dev/ttyUSB97";
         readonly Process proc;
+        readonly string sFrames = Path.GetTempFileName();
         readonly List<string> lines = new List<string>();
 
         public Device(params string[] frames)
         {
-            string sFrames = Path.GetTempFileName();
             File.WriteAllLines(sFrames, frames);
             string sDir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(sDir, "stubs")))
@@ -33,7 +33,7 @@ namespace CAN_Sniffer.Tests
             proc = Process.Start(psi);
             proc.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
             proc.BeginOutputReadLine();
-            for (int i = 0; i < 100 && Received.Length == 0 && !File.Exists(Port); i++)
+            for (int i = 0; i < 100 && lines.Count == 0; i++)
             {
                 Thread.Sleep(50);
             }
@@ -62,6 +62,7 @@ namespace CAN_Sniffer.Tests
             proc.Kill();
             proc.WaitForExit();
             File.Delete(Port);
+            File.Delete(sFrames);
         }
     }
 }

@@ -56,11 +56,7 @@ namespace CAN_Sniffer.Tests
 
         public static void Pump(int ms)
         {
-            Stopwatch sw = Stopwatch.StartNew();
-            do
-            {
-                Application.DoEvents();
-            } while (sw.ElapsedMilliseconds < ms);
+            PumpUntil(() => false, ms);
         }
 
         public static bool PumpUntil(Func<bool> done, int ms = 10000)

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using VTCM_Manager;
@@ -11,10 +10,8 @@ namespace CAN_Sniffer.Tests
         [Fact]
         public void Start_UsesSavedSettingsAndKnownIds_AndSendsModeC1()
         {
-            string sIni = Sniffer.LocalFile("CAN_Sniffer.txt");
-            File.Delete(sIni);
-            File.WriteAllLines(Sniffer.LocalFile("CAN_Sniffer_IDs.txt"), new[] { "C1:008", "C2:100", "C1:0F0" });
-            IniFile ini = new IniFile(sIni);
+            Sniffer.Fresh("C1:008", "C2:100", "C1:0F0");
+            IniFile ini = new IniFile(Sniffer.LocalFile("CAN_Sniffer.txt"));
             ini.IniWriteValue("GENERAL", "LOG_READ_SPEED", "7");
             ini.IniWriteValue("GENERAL", "APP_SIZE", "0.9");
 

@@ -9,7 +9,7 @@ namespace VTCM_Manager
     /// </summary>
     public class IniFile
     {
-        public string path;
+        private string path;
 
         public IniFile(string INIPath)
         {
