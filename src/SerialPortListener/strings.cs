@@ -28,7 +28,7 @@ public class strings
 
     public string Mid(string s, int a, int b)
     {
-        string ax=s.Substring(a - 1, b);
+        string ax=s.Substring(a - 1, Math.Min(b, s.Length - a + 1));
         return  ax;
     }
 
@@ -37,7 +37,7 @@ public class strings
         if (sString.Length < 1) { return ""; }
         if (len == 0) { return ""; }
         if (len == -1) { return ""; }
-        return sString.Substring(0, len);
+        return sString.Substring(0, Math.Min(len, sString.Length));
     }
 
     public string FixNullStr(string sIn)
@@ -111,6 +111,7 @@ public class strings
 
         }
         //---for - end
+        if (q < index) { return ""; }
 
         iEndPos = sString.IndexOf(sDelimiter, iPos);
         if (iEndPos == -1)
@@ -134,10 +135,11 @@ public class strings
     public Int32 GetAssignValByIndex_Int32(string sString, string sAssignment, string sDelimiter, int index)
     {
         string s;
+        Int32 iVal;
         s = GetAssignValByIndex(sString, sAssignment, sDelimiter, index);
-        if (strIsNumber(s))
+        if (Int32.TryParse(s, out iVal))
         {
-            return Convert.ToInt32(s);
+            return iVal;
         }
         return 0;
     }
@@ -155,7 +157,7 @@ public class strings
         sVal = GetAssignVal(sSearchStr, sAssignment, false, sDelim);
         if (isNumeric(sVal, NumberStyles.Integer))
         {
-            iRetVar = Convert.ToInt32(sVal);
+            iRetVar = (int)Math.Max(Math.Min(Convert.ToDouble(sVal), iMax), iMin);
         }
 
         if (iRetVar < iMin)
@@ -184,7 +186,7 @@ public class strings
         sVal = GetAssignVal(sSearchStr, sAssignment, false, sDelim);
         if (isNumeric(sVal, NumberStyles.Float))
         {
-            iRetVar = Convert.ToDecimal(sVal);
+            iRetVar = Decimal.Parse(sVal, NumberStyles.Float);
         }
 
         if (iRetVar < iMin)

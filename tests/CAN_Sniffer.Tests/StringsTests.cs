@@ -27,6 +27,8 @@ namespace CAN_Sniffer.Tests
             Assert.Equal("C1:0F0", Str.GetAssignValByIndex("F0[C1:008]F1[C1:0F0]", "", "", 2));
             Assert.Equal(34, Str.GetAssignValByIndex_Int32("0[12]1[34]", "[", "]", 2));
             Assert.Equal(0, Str.GetAssignValByIndex_Int32("0[12]1[AB]", "[", "]", 2));
+            Assert.Equal(0, Str.GetAssignValByIndex_Int32("0[12]1[1.5]", "[", "]", 2));
+            Assert.Equal("", Str.GetAssignValByIndex("F0[C1:008]F1[C1:0F0]", "[", "]", 3));
         }
 
         [Fact]
@@ -46,6 +48,8 @@ namespace CAN_Sniffer.Tests
         {
             Assert.Equal("BCD", Str.Mid("ABCDEF", 2, 3));
             Assert.Equal("AB", Str.Left("ABCDEF", 2));
+            Assert.Equal("ABCDEF", Str.Left("ABCDEF", 10));
+            Assert.Equal("EF", Str.Mid("ABCDEF", 5, 3));
             Assert.Equal("", Str.Left("", 2));
             Assert.Equal("", Str.Left("ABCDEF", -1));
             Assert.Equal("", Str.FixNullStr(null));
