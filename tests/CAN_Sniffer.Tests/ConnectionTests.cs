@@ -1,3 +1,4 @@
+using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
@@ -8,6 +9,11 @@ namespace CAN_Sniffer.Tests
 {
     public class ConnectionTests
     {
+        /// <summary>
+        /// Listed as a port, but not a serial device: it cannot be opened.
+        /// </summary>
+        const string DeadPort = "/dev/ttyUSB98";
+
         static bool IsOpen(MainForm form)
         {
             return Sniffer.Get<SerialPort>(form, "_serialPort").IsOpen;
@@ -55,6 +61,36 @@ namespace CAN_Sniffer.Tests
                 {
                     form.Close();
                 }
+            }
+        }
+
+        [Fact]
+        public void PortThatCannotOpen_AtStartAndFromTheMenu_StaysClosed()
+        {
+            File.WriteAllText(DeadPort, "");
+            try
+            {
+                Sniffer.Fresh();
+                Device.AutoConnect(DeadPort);
+                MainForm form = Sniffer.Start();
+                try
+                {
+                    Sniffer.Pump(1500);
+                    Assert.False(IsOpen(form));
+
+                    ToolStripMenuItem connect = Sniffer.Get<ToolStripMenuItem>(form, "menuSerialPortConnect");
+                    ToolStripItem item = connect.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == DeadPort);
+                    Assert.True(Sniffer.ShowsMessage(form, () => Sniffer.Call(form, "menuSerialPortConnect_DropDownItemClicked", null, new ToolStripItemClickedEventArgs(item))));
+                    Assert.False(IsOpen(form));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+            finally
+            {
+                File.Delete(DeadPort);
             }
         }
     }

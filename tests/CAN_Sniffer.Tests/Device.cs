@@ -40,12 +40,12 @@ namespace CAN_Sniffer.Tests
         }
 
         /// <summary>
-        /// Saves this port with AUTO_CONNECT=True: the form then opens it at start.
+        /// Saves this port (or another) with AUTO_CONNECT=True: the form then opens it at start.
         /// </summary>
-        public static void AutoConnect()
+        public static void AutoConnect(string sPort = Port)
         {
             IniFile ini = new IniFile(Sniffer.LocalFile("CAN_Sniffer.txt"));
-            ini.IniWriteValue("GENERAL", "PORT", Port);
+            ini.IniWriteValue("GENERAL", "PORT", sPort);
             ini.IniWriteValue("GENERAL", "AUTO_CONNECT", "True");
         }
 

@@ -37,6 +37,11 @@ namespace CAN_Sniffer.Tests
                 Assert.Equal(8.25f * 0.5f, Sniffer.Get<TabControl>(form, "tabControl1").Font.Size, 3);
                 Assert.True(form.Width < nWidth);
                 Assert.Equal("0.5", Settings().IniReadValue("GENERAL", "APP_SIZE"));
+
+                // 100% after 50% is the size at the start again
+                Sniffer.Click(form, "menuAppSize_DropDownItemClicked", "toolStripMenuItem6");
+                Assert.Equal(8.25f, Sniffer.Get<TabControl>(form, "tabControl1").Font.Size, 3);
+                Assert.InRange(form.Width, nWidth - 8, nWidth);
             }
             finally
             {
@@ -160,6 +165,8 @@ namespace CAN_Sniffer.Tests
                 try
                 {
                     ListBox filters = Sniffer.Get<ListBox>(form, "listBoxMsgFltr");
+                    Sniffer.Call(form, "listBoxMsgFltr_DoubleClick", filters, EventArgs.Empty);
+                    Assert.Equal(0, Sniffer.Get<TabControl>(form, "tabControl1").SelectedIndex);
                     filters.SelectedIndex = 0;
                     Sniffer.Call(form, "listBoxMsgFltr_DoubleClick", filters, EventArgs.Empty);
                     Assert.Equal(1, Sniffer.Get<TabControl>(form, "tabControl1").SelectedIndex);
@@ -268,6 +275,16 @@ namespace CAN_Sniffer.Tests
                 Assert.True(Sniffer.Get<Thread>(form, "ReadFileThr").Join(3000));
                 Sniffer.Pump(100);
                 Assert.Equal(2, Occurrences(tb.Text, "REPLAYED"));
+
+                // the replayed lines are processed on the form's thread: START; clears the terminal there
+                File.WriteAllLines(sLog, new[] { "START;", "REPLAYED" });
+                bool bOtherThread = false;
+                tb.TextChanged += (s, e) => bOtherThread |= tb.InvokeRequired;
+                Sniffer.Set(form, "nLogReadSpeed", 1);
+                again.PerformClick();
+                Assert.True(Sniffer.PumpUntil(() => !form.IsLogReading()));
+                Assert.Equal(1, Occurrences(tb.Text, "REPLAYED"));
+                Assert.False(bOtherThread);
             }
             finally
             {
@@ -307,31 +324,24 @@ namespace CAN_Sniffer.Tests
         {
             Sniffer.Fresh();
             MainForm form = Sniffer.Start();
+            string sDir = form.AppPath() + "CAN_SNIFF";
             string sCopy = form.AppPath() + "CAN_SNIFF.bin";
-            Directory.CreateDirectory(form.AppPath() + "CAN_SNIFF");
-            File.WriteAllBytes(Path.Combine(form.AppPath() + "CAN_SNIFF", "run1.bin"), new byte[] { 1, 2, 3 });
-            File.Delete(sCopy);
-            bool bShown = false;
-            System.Windows.Forms.Timer close = new System.Windows.Forms.Timer();
-            close.Interval = 200;
-            close.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
-                {
-                    bShown = true;
-                    f.Close();
-                }
-            };
             try
             {
-                close.Start();
-                Sniffer.Call(form, "tab_VTCM_Sniffer_DoubleClick", null, EventArgs.Empty);
-                Assert.True(bShown);
+                if (Directory.Exists(sDir))
+                {
+                    Directory.Delete(sDir, true);
+                }
+                Assert.False(Sniffer.ShowsMessage(form, () => Sniffer.Call(form, "tab_VTCM_Sniffer_DoubleClick", null, EventArgs.Empty)));
+
+                Directory.CreateDirectory(sDir);
+                File.WriteAllBytes(Path.Combine(sDir, "run1.bin"), new byte[] { 1, 2, 3 });
+                File.Delete(sCopy);
+                Assert.True(Sniffer.ShowsMessage(form, () => Sniffer.Call(form, "tab_VTCM_Sniffer_DoubleClick", null, EventArgs.Empty)));
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(sCopy));
             }
             finally
             {
-                close.Dispose();
                 form.Close();
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
@@ -75,6 +76,34 @@ namespace CAN_Sniffer.Tests
         public static void Click(MainForm form, string sHandler, string sItem)
         {
             Call(form, sHandler, null, new ToolStripItemClickedEventArgs(Get<ToolStripItem>(form, sItem)));
+        }
+
+        /// <summary>
+        /// Runs a call, closes the message boxes it shows, and tells whether it showed one.
+        /// </summary>
+        public static bool ShowsMessage(MainForm form, Action call)
+        {
+            bool bShown = false;
+            System.Windows.Forms.Timer close = new System.Windows.Forms.Timer();
+            close.Interval = 200;
+            close.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
+                {
+                    bShown = true;
+                    f.Close();
+                }
+            };
+            close.Start();
+            try
+            {
+                call();
+            }
+            finally
+            {
+                close.Dispose();
+            }
+            return bShown;
         }
 
         public static void SetFilters(MainForm form, params string[] ids)

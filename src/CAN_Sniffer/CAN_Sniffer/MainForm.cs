@@ -98,6 +98,7 @@ namespace VTCM_Manager
         private bool bRunStartUpDataFlush = true;
         private int MainLoopCount = 0;
         double dAppSize = 1.00;
+        double dAppSizeNow = 1.00;
         private int nTabIndx = 0;
         private string sMode = "C0";
         private string sModeList = "C0";
@@ -171,6 +172,7 @@ namespace VTCM_Manager
         CanData cd7;
         CanData cd8;
         CanData cd9;
+        Font CanMsgFont = new Font("Arial", 11);
         #endregion // CANData
         public MainForm()
         {
@@ -612,7 +614,14 @@ namespace VTCM_Manager
                 return;
             }
             _serialPort.PortName = sPort;
-            _serialPort.Open();
+            try
+            {
+                _serialPort.Open();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Port ( " + sPort + " ) Could Not Be Opened!\n\n" + ex.Message);
+            }
             if (_serialPort.IsOpen)
             {
                 ClearList();                
@@ -832,7 +841,7 @@ namespace VTCM_Manager
 
         private void listBoxMsgFltr_DoubleClick(object sender, EventArgs e)
         {
-            if (listBoxMsgFltr.Items.Count <= 0)
+            if (listBoxMsgFltr.Items.Count <= 0 || listBoxMsgFltr.SelectedIndex < 0)
                 return;
             int index = listBoxMsgFltr.SelectedIndex;
             for (int i = 0; i <= 8; i++)
@@ -885,7 +894,8 @@ namespace VTCM_Manager
         /// <param name="nAdj"></param>
         private void adjustAppSize(double nAdj)
         {
-            ResizeControls(this, Color.Red, nAdj);
+            ResizeControls(this, Color.Red, nAdj / dAppSizeNow);
+            dAppSizeNow = nAdj;
             ResizeMainForm(nAdj + .01);
             vtcmIni.IniWriteValue("GENERAL", "APP_SIZE", nAdj.ToString());
         }
@@ -904,6 +914,10 @@ namespace VTCM_Manager
 
         private void tab_VTCM_Sniffer_DoubleClick(object sender, EventArgs e)
         {
+            if (!Directory.Exists(AppPath() + "CAN_SNIFF"))
+            {
+                return;
+            }
             var logFiles = Directory.GetFiles(AppPath() + "CAN_SNIFF", "*.bin");
             if (logFiles.Length > 0)
             {
@@ -979,7 +993,14 @@ namespace VTCM_Manager
             if (menuSerialPortAutoConnect.Checked && sPort.Length > 0 && bPortExists(sPort))
             {
                 _serialPort.PortName = sPort;
-                _serialPort.Open();
+                try
+                {
+                    _serialPort.Open();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
                 if (bClearList)
                 {
                     ClearList();
@@ -1082,7 +1103,7 @@ namespace VTCM_Manager
             {
                 for (int i = 0; i < SerialPortNames.Count(); i++)
                 {
-                    if (sPort == SerialPortNames[i])
+                    if (sPortName == SerialPortNames[i])
                     {
                         bExists = true;
                     }
@@ -1133,6 +1154,7 @@ namespace VTCM_Manager
 
         #endregion
 
+        delegate void ProcessMessageDelegate(string message);
         private void ProcessMessage(string message)
         {
             sTbDataAppend += message + "\r\n";
@@ -1383,6 +1405,7 @@ namespace VTCM_Manager
             {
                 Add2CanMsgListDelegate d = new Add2CanMsgListDelegate(Add2CanMsgList);
                 listBoxMsgs.Invoke(d, new object[] { sMsgPlusData });
+                return;
             }
             
             else
@@ -1413,7 +1436,7 @@ namespace VTCM_Manager
             if (listBoxMsgs.InvokeRequired)
             {
                 GetCanListIndexDelegate d = new GetCanListIndexDelegate(getCanMsgIndex);
-                listBoxMsgs.Invoke(d, new object[] { id });
+                nRes = (int)listBoxMsgs.Invoke(d, new object[] { id });
             }
             else
             {
@@ -1429,7 +1452,7 @@ namespace VTCM_Manager
             if (listBoxMsgs.InvokeRequired)
             {
                 GetCanListSelIndexDelegate d = new GetCanListSelIndexDelegate(getCanMsgSelIndex);
-                listBoxMsgs.Invoke(d, new object[] { id });
+                nRes = (int)listBoxMsgs.Invoke(d, new object[] { id });
             }
             else
             {
@@ -2442,7 +2465,7 @@ namespace VTCM_Manager
                     {
                         Thread.Sleep(nLogReadSpeed);
                         txt += '\r';
-                        ProcessMessage(txt);
+                        this.Invoke(new ProcessMessageDelegate(ProcessMessage), new object[] { txt });
                     }
                 }
                 finally
@@ -2544,13 +2567,13 @@ namespace VTCM_Manager
                 }
                 g.FillRectangle(Brushes.LightBlue, x, top, (float)barWidth, val);
                 g.FillRectangle(Brushes.Red, x, top, (float)barWidth, y2);
-                g.DrawRectangle(new Pen(Color.Black), x, top, (float)barWidth, val);
-                g.DrawString(sVal, new Font("Arial", 11), Brushes.Yellow, x, y + 15);
+                g.DrawRectangle(Pens.Black, x, top, (float)barWidth, val);
+                g.DrawString(sVal, CanMsgFont, Brushes.Yellow, x, y + 15);
                 left = x + xGap / 2;
                 y = top;
                 
             }
-            g.DrawString(msg.MsgID, new Font("Arial", 11), Brushes.Yellow, 20, 2);
+            g.DrawString(msg.MsgID, CanMsgFont, Brushes.Yellow, 20, 2);
         }
         #endregion //Graphs
 
