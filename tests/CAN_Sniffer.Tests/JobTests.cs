@@ -33,13 +33,13 @@ namespace CAN_Sniffer.Tests
             try
             {
                 int nWidth = form.Width;
-                Sniffer.Click(form, "menuAppSize_DropDownItemClicked", "menuAppSizePlus");
+                Sniffer.Click(form, "menuAppSize_DropDownItemClicked", "menuAppSize50");
                 Assert.Equal(8.25f * 0.5f, Sniffer.Get<TabControl>(form, "tabControl1").Font.Size, 3);
                 Assert.True(form.Width < nWidth);
                 Assert.Equal("0.5", Settings().IniReadValue("GENERAL", "APP_SIZE"));
 
                 // 100% after 50% is the size at the start again
-                Sniffer.Click(form, "menuAppSize_DropDownItemClicked", "toolStripMenuItem6");
+                Sniffer.Click(form, "menuAppSize_DropDownItemClicked", "menuAppSize100");
                 Assert.Equal(8.25f, Sniffer.Get<TabControl>(form, "tabControl1").Font.Size, 3);
                 Assert.InRange(form.Width, nWidth - 8, nWidth);
             }

@@ -46,9 +46,9 @@ namespace VTCM_Manager
         private System.Windows.Forms.ToolStripMenuItem menuSerialPortDisconnect;
         private System.Windows.Forms.ToolStripMenuItem menuSerialPortAutoConnect;
         private System.Windows.Forms.ToolStripMenuItem menuAppSize;
-        private System.Windows.Forms.ToolStripMenuItem menuAppSizePlus;
-        private System.Windows.Forms.ToolStripMenuItem menuAppSizeMinus;
-        private System.Windows.Forms.ToolStripMenuItem menuAppSizeCustom;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize50;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize60;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize70;
         private System.Windows.Forms.ToolStripMenuItem menuTerminalRoot;
         private System.Windows.Forms.ToolStripMenuItem menuSendRoot;
         private System.Windows.Forms.ToolStripTextBox menuSendTextBox;
@@ -62,13 +62,13 @@ namespace VTCM_Manager
         private System.Windows.Forms.ToolStripMenuItem menuLogsReadIn;
         private System.Windows.Forms.ToolStripMenuItem menuLogsReadIn_Again;
         private System.Windows.Forms.ToolStripTextBox menuSendTextBox1;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem2;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem3;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem4;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem5;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem6;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem7;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem8;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize80;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize85;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize90;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize95;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize100;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize105;
+        private System.Windows.Forms.ToolStripMenuItem menuAppSize110;
         private System.Windows.Forms.Timer timerTicker;
         private System.Windows.Forms.ToolStripStatusLabel tsLabel1;
         private System.Windows.Forms.ToolStripMenuItem menuMode0;
@@ -1684,16 +1684,16 @@ namespace VTCM_Manager
             this.menuSerialPortDisconnect = new System.Windows.Forms.ToolStripMenuItem();
             this.menuSerialPortAutoConnect = new System.Windows.Forms.ToolStripMenuItem();
             this.menuAppSize = new System.Windows.Forms.ToolStripMenuItem();
-            this.menuAppSizePlus = new System.Windows.Forms.ToolStripMenuItem();
-            this.menuAppSizeMinus = new System.Windows.Forms.ToolStripMenuItem();
-            this.menuAppSizeCustom = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem4 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem5 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem6 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem7 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem8 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize50 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize60 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize70 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize80 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize85 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize90 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize95 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize100 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize105 = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuAppSize110 = new System.Windows.Forms.ToolStripMenuItem();
             this.menuTerminalRoot = new System.Windows.Forms.ToolStripMenuItem();
             this.menuSendRoot = new System.Windows.Forms.ToolStripMenuItem();
             this.menuSendTextBox = new System.Windows.Forms.ToolStripTextBox();
@@ -2012,7 +2012,7 @@ namespace VTCM_Manager
             this.menuSerialPortRoot.Size = new System.Drawing.Size(133, 29);
             this.menuSerialPortRoot.Text = "Connection";
             this.menuSerialPortRoot.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.menuSerialPortRoot_DropDownItemClicked);
-            this.menuSerialPortRoot.Click += new System.EventHandler(this.menuModesRoot_Click);
+            this.menuSerialPortRoot.Click += new System.EventHandler(this.menuSerialPortRoot_Click);
             // 
             // menuSerialPortConnect
             // 
@@ -2046,90 +2046,90 @@ namespace VTCM_Manager
             // menuAppSize
             // 
             this.menuAppSize.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.menuAppSizePlus,
-            this.menuAppSizeMinus,
-            this.menuAppSizeCustom,
-            this.toolStripMenuItem2,
-            this.toolStripMenuItem3,
-            this.toolStripMenuItem4,
-            this.toolStripMenuItem5,
-            this.toolStripMenuItem6,
-            this.toolStripMenuItem7,
-            this.toolStripMenuItem8});
+            this.menuAppSize50,
+            this.menuAppSize60,
+            this.menuAppSize70,
+            this.menuAppSize80,
+            this.menuAppSize85,
+            this.menuAppSize90,
+            this.menuAppSize95,
+            this.menuAppSize100,
+            this.menuAppSize105,
+            this.menuAppSize110});
             this.menuAppSize.Name = "menuAppSize";
             this.menuAppSize.Size = new System.Drawing.Size(214, 30);
             this.menuAppSize.Text = "App Size";
             this.menuAppSize.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.menuAppSize_DropDownItemClicked);
             // 
-            // menuAppSizePlus
+            // menuAppSize50
             // 
-            this.menuAppSizePlus.Name = "menuAppSizePlus";
-            this.menuAppSizePlus.Size = new System.Drawing.Size(139, 30);
-            this.menuAppSizePlus.Tag = ".5";
-            this.menuAppSizePlus.Text = "50%";
+            this.menuAppSize50.Name = "menuAppSize50";
+            this.menuAppSize50.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize50.Tag = ".5";
+            this.menuAppSize50.Text = "50%";
             // 
-            // menuAppSizeMinus
+            // menuAppSize60
             // 
-            this.menuAppSizeMinus.Name = "menuAppSizeMinus";
-            this.menuAppSizeMinus.Size = new System.Drawing.Size(139, 30);
-            this.menuAppSizeMinus.Tag = ".6";
-            this.menuAppSizeMinus.Text = "60%";
+            this.menuAppSize60.Name = "menuAppSize60";
+            this.menuAppSize60.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize60.Tag = ".6";
+            this.menuAppSize60.Text = "60%";
             // 
-            // menuAppSizeCustom
+            // menuAppSize70
             // 
-            this.menuAppSizeCustom.Name = "menuAppSizeCustom";
-            this.menuAppSizeCustom.Size = new System.Drawing.Size(139, 30);
-            this.menuAppSizeCustom.Tag = ".7";
-            this.menuAppSizeCustom.Text = "70%";
+            this.menuAppSize70.Name = "menuAppSize70";
+            this.menuAppSize70.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize70.Tag = ".7";
+            this.menuAppSize70.Text = "70%";
             // 
-            // toolStripMenuItem2
+            // menuAppSize80
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem2.Tag = ".8";
-            this.toolStripMenuItem2.Text = "80%";
+            this.menuAppSize80.Name = "menuAppSize80";
+            this.menuAppSize80.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize80.Tag = ".8";
+            this.menuAppSize80.Text = "80%";
             // 
-            // toolStripMenuItem3
+            // menuAppSize85
             // 
-            this.toolStripMenuItem3.Name = "toolStripMenuItem3";
-            this.toolStripMenuItem3.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem3.Tag = ".85";
-            this.toolStripMenuItem3.Text = "85%";
+            this.menuAppSize85.Name = "menuAppSize85";
+            this.menuAppSize85.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize85.Tag = ".85";
+            this.menuAppSize85.Text = "85%";
             // 
-            // toolStripMenuItem4
+            // menuAppSize90
             // 
-            this.toolStripMenuItem4.Name = "toolStripMenuItem4";
-            this.toolStripMenuItem4.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem4.Tag = ".9";
-            this.toolStripMenuItem4.Text = "90%";
+            this.menuAppSize90.Name = "menuAppSize90";
+            this.menuAppSize90.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize90.Tag = ".9";
+            this.menuAppSize90.Text = "90%";
             // 
-            // toolStripMenuItem5
+            // menuAppSize95
             // 
-            this.toolStripMenuItem5.Name = "toolStripMenuItem5";
-            this.toolStripMenuItem5.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem5.Tag = ".95";
-            this.toolStripMenuItem5.Text = "95%";
+            this.menuAppSize95.Name = "menuAppSize95";
+            this.menuAppSize95.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize95.Tag = ".95";
+            this.menuAppSize95.Text = "95%";
             // 
-            // toolStripMenuItem6
+            // menuAppSize100
             // 
-            this.toolStripMenuItem6.Name = "toolStripMenuItem6";
-            this.toolStripMenuItem6.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem6.Tag = "1";
-            this.toolStripMenuItem6.Text = "100%";
+            this.menuAppSize100.Name = "menuAppSize100";
+            this.menuAppSize100.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize100.Tag = "1";
+            this.menuAppSize100.Text = "100%";
             // 
-            // toolStripMenuItem7
+            // menuAppSize105
             // 
-            this.toolStripMenuItem7.Name = "toolStripMenuItem7";
-            this.toolStripMenuItem7.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem7.Tag = "1.05";
-            this.toolStripMenuItem7.Text = "105%";
+            this.menuAppSize105.Name = "menuAppSize105";
+            this.menuAppSize105.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize105.Tag = "1.05";
+            this.menuAppSize105.Text = "105%";
             // 
-            // toolStripMenuItem8
+            // menuAppSize110
             // 
-            this.toolStripMenuItem8.Name = "toolStripMenuItem8";
-            this.toolStripMenuItem8.Size = new System.Drawing.Size(139, 30);
-            this.toolStripMenuItem8.Tag = "1.1";
-            this.toolStripMenuItem8.Text = "110%";
+            this.menuAppSize110.Name = "menuAppSize110";
+            this.menuAppSize110.Size = new System.Drawing.Size(139, 30);
+            this.menuAppSize110.Tag = "1.1";
+            this.menuAppSize110.Text = "110%";
             // 
             // menuTerminalRoot
             // 
