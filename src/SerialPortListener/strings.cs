@@ -28,8 +28,7 @@ public class strings
 
     public string Mid(string s, int a, int b)
     {
-        string ax=s.Substring(a - 1, Math.Min(b, s.Length - a + 1));
-        return  ax;
+        return s.Substring(a - 1, Math.Min(b, s.Length - a + 1));
     }
 
     public string Left(string sString, int len)

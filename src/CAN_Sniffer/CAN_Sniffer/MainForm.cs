@@ -191,7 +191,7 @@ namespace VTCM_Manager
         }
         private void UserInitialization()
         {
-            VTCM_Manager.MainForm.Str = new strings();
+            Str = new strings();
             tb = tbData;
             GetCanIDs();
             string sVal = vtcmIni.IniReadValue("GENERAL", "APP_SIZE");
@@ -381,8 +381,7 @@ namespace VTCM_Manager
         private int GetPct(int iMin, int iMax, int iVal)
         {
 
-            double maxCanVal = (double)iVal;
-            double dMod = (maxCanVal / (iMax - iMin)) * 100;
+            double dMod = ((double)iVal / (iMax - iMin)) * 100;
             dMod = (int)dMod;
             if (dMod > 100)
                 return 100;
@@ -406,8 +405,7 @@ namespace VTCM_Manager
             }
             else
             {
-                decimal maxCanVal = (decimal)iVal;
-                decimal dMod = (maxCanVal / (iMax - iMin)) * 100;
+                decimal dMod = (iVal / (iMax - iMin)) * 100;
                 dMod = (int)dMod;
                 if (dMod > 100)
                     return 100;
@@ -440,7 +438,7 @@ namespace VTCM_Manager
         {
             if (iPct == 0)
                 return 0;
-            double dMod = ((double)iPct) / 100.0;
+            double dMod = iPct / 100.0;
             double ddMod = (iMax - iMin) * dMod;
             return (int)ddMod;
 
@@ -814,8 +812,7 @@ namespace VTCM_Manager
         {
             if (font != null)
             {
-                float s = font.Size;
-                if (s != fontSize)
+                if (font.Size != fontSize)
                 {
                     font = new Font(font.Name, fontSize, font.Style, font.Unit, font.GdiCharSet, font.GdiVerticalFont);
                 }
@@ -1232,7 +1229,6 @@ namespace VTCM_Manager
             }
             else
             {
-                bool isNum = strIsNumber(sVal);
                 bool bValFound = sVal.Length > 0;
                 switch (sPreAmble)
                 {
@@ -1395,36 +1391,34 @@ namespace VTCM_Manager
         delegate void Add2CanMsgListDelegate(string newText);
         private void Add2CanMsgList(string newText)
         {
-            string sMsgPlusData = newText;
-            int nLen = newText.Length;
-            if (nLen != 6)
+            if (newText.Length != 6)
             {
                 return;
             }
             if (listBoxMsgs.InvokeRequired)
             {
                 Add2CanMsgListDelegate d = new Add2CanMsgListDelegate(Add2CanMsgList);
-                listBoxMsgs.Invoke(d, new object[] { sMsgPlusData });
+                listBoxMsgs.Invoke(d, new object[] { newText });
                 return;
             }
             
             else
             {
-                listBoxMsgs.Items.Add(sMsgPlusData);
+                listBoxMsgs.Items.Add(newText);
             }
             if (listBoxMsgFltr.InvokeRequired)
             {
                 Add2CanMsgListDelegate d = new Add2CanMsgListDelegate(Add2CanMsgList);
                 if (sMode == newText.Substring(0, 2))
                 {
-                    listBoxMsgFltr.Invoke(d, new object[] { sMsgPlusData });
+                    listBoxMsgFltr.Invoke(d, new object[] { newText });
                 }
             }
             else
             {
                 if (sMode == newText.Substring(0, 2))
                 {
-                    listBoxMsgFltr.Items.Add(sMsgPlusData);
+                    listBoxMsgFltr.Items.Add(newText);
                 }
             }
         }
@@ -2523,9 +2517,8 @@ namespace VTCM_Manager
         {
             nPH -= 20;
             int xGap = nPW / 9;
-            int barWidth = (int)(((double)xGap) * .9);
+            int barWidth = (int)(xGap * .9);
             float x = 0;
-            float left = 0;
             float y = 0;
             float pct = 1.0f;
             float val, top;
@@ -2548,28 +2541,23 @@ namespace VTCM_Manager
                     i++;
                     i++;
                 }
-                val = (char)GetPctValue(0, nPH, GetPct(0, 0xFF, (int)(pct)));
+                val = GetPctValue(0, nPH, GetPct(0, 0xFF, (int)pct));
                 x = j * xGap - 10;
                 top = nPH - val;
                 y = nPH - 15;
                 float y2 = 5;
                 if (pct < 5)
                 {
-                    y2 = (float)(pct * .5f);
-                }
-                if (left == 0)
-                {
-                    left = x + xGap / 2;
+                    y2 = pct * .5f;
                 }
                 if (y == 0)
                 {
                     y = top;
                 }
-                g.FillRectangle(Brushes.LightBlue, x, top, (float)barWidth, val);
-                g.FillRectangle(Brushes.Red, x, top, (float)barWidth, y2);
-                g.DrawRectangle(Pens.Black, x, top, (float)barWidth, val);
+                g.FillRectangle(Brushes.LightBlue, x, top, barWidth, val);
+                g.FillRectangle(Brushes.Red, x, top, barWidth, y2);
+                g.DrawRectangle(Pens.Black, x, top, barWidth, val);
                 g.DrawString(sVal, CanMsgFont, Brushes.Yellow, x, y + 15);
-                left = x + xGap / 2;
                 y = top;
                 
             }
