@@ -1172,10 +1172,10 @@ namespace VTCM_Manager
                 {
                     RowAppendLimit = (int)(RowsPerSec * .1);
                 }
-                string srr = "  RowsPerSec=" + RowsPerSecCounter.ToString();
-                srr += "  AppendsLimit=" + RowAppendLimit.ToString();
-                srr += "  AppendsPerSec=" + RowAppendsPerSec.ToString();
-                tsLabel2.Text = srr;
+                string sStatus = "  RowsPerSec=" + RowsPerSecCounter.ToString();
+                sStatus += "  AppendsLimit=" + RowAppendLimit.ToString();
+                sStatus += "  AppendsPerSec=" + RowAppendsPerSec.ToString();
+                tsLabel2.Text = sStatus;
                 RowAppendsPerSec = RowsPerSecCounter = 0;
             }
             if (RowAppendCounter >= RowAppendLimit)
@@ -2622,10 +2622,10 @@ namespace VTCM_Manager
                         if (C.Name == sControlName)
                         {
                             Type type = C.GetType();
-                            System.Reflection.PropertyInfo ttt = type.GetProperty("Value");
-                            if (ttt != null)
+                            System.Reflection.PropertyInfo valueProperty = type.GetProperty("Value");
+                            if (valueProperty != null)
                             {
-                                ttt.SetValue(C, iVal, null);
+                                valueProperty.SetValue(C, iVal, null);
                             }
                         }
                     }
@@ -2660,10 +2660,10 @@ namespace VTCM_Manager
                         if (C.Name == sControlName)
                         {
                             Type type = C.GetType();
-                            System.Reflection.PropertyInfo tty = type.GetProperty("Value");
-                            if (tty != null)
+                            System.Reflection.PropertyInfo valueProperty = type.GetProperty("Value");
+                            if (valueProperty != null)
                             {
-                                sVal += iIndex.ToString() + "[" + tty.GetValue(C, null) + "]";
+                                sVal += iIndex.ToString() + "[" + valueProperty.GetValue(C, null) + "]";
                             }
                         }
                     }
