@@ -11,7 +11,7 @@ using Xunit;
 namespace CAN_Sniffer.Tests
 {
     /// <summary>
-    /// One test a job (3 to 11 of the job list), each through the real MainForm.
+    /// One test a job of the program, from App Size to the capture copy, each through the real MainForm.
     /// </summary>
     public class JobTests
     {
